@@ -1,0 +1,22 @@
+using Windows.ApplicationModel.Activation;
+using Windows.UI.Xaml;
+
+namespace MetroUniversalApp
+{
+    public sealed class App : Application
+    {
+        /// <summary>
+        /// The entry point that UWP's build would otherwise write.
+        /// </summary>
+        public static void Main()
+        {
+            Application.Start((p) => new App());
+        }
+
+        protected override void OnLaunched(LaunchActivatedEventArgs e)
+        {
+            Window.Current.Content = new MainPage();
+            Window.Current.Activate();
+        }
+    }
+}
