@@ -5,9 +5,7 @@ namespace MetroUniversalApp
 {
     public sealed class App : Application
     {
-        /// <summary>
-        /// The entry point that UWP's build would otherwise write.
-        /// </summary>
+        // The entry point, which UWP's build would write.
         public static void Main()
         {
             Application.Start((p) => new App());

@@ -40,7 +40,15 @@ namespace MetroUniversalApp
         //
         private async void btnConnect_Click(object sender, RoutedEventArgs e)
         {
-            await this.SendDataAsync(String.Format("User {0} joined.", WindowsAppConfig.UserId));
+            try
+            {
+                await this.SendDataAsync(String.Format("User {0} joined.", WindowsAppConfig.UserId));
+            }
+            catch (HttpRequestException ex)
+            {
+                UpdateStatus(ex.Message);
+                return;
+            }
             UpdateStatus("Connected");
             // Polling starts only after the join notice has been posted, so the first fetch
             // already includes it.
@@ -54,7 +62,15 @@ namespace MetroUniversalApp
         [SuppressMessage("Microsoft.Globalization", "CA1303:Do not pass literals as localized parameters", MessageId = "MetroUniversalApp.MainPage.UpdateStatus(System.String)")]
         private async void btnSend_Click(object sender, RoutedEventArgs e)
         {
-            await this.SendDataAsync(this.txtMessageInput.Text);
+            try
+            {
+                await this.SendDataAsync(this.txtMessageInput.Text);
+            }
+            catch (HttpRequestException ex)
+            {
+                UpdateStatus(ex.Message);
+                return;
+            }
             UpdateStatus("Message Sent");
             this.txtMessageInput.Text = string.Empty;
         }
@@ -63,7 +79,15 @@ namespace MetroUniversalApp
         {
             if (e.Key == Windows.System.VirtualKey.Enter)
             {
-                await this.SendDataAsync(this.txtMessageInput.Text);
+                try
+                {
+                    await this.SendDataAsync(this.txtMessageInput.Text);
+                }
+                catch (HttpRequestException ex)
+                {
+                    UpdateStatus(ex.Message);
+                    return;
+                }
                 UpdateStatus("Message Sent");
                 this.txtMessageInput.Text = string.Empty;
                 InputPane.GetForCurrentView().TryHide();
@@ -133,7 +157,7 @@ namespace MetroUniversalApp
                         // Only the message is escaped; the chat room id is an int, and the user id
                         // is placed into the query as it stands.
                         httpRequestMessage.RequestUri = new Uri(string.Format(POST_MESSAGE_URL, this.ChatroomId, Uri.EscapeDataString(message), WindowsAppConfig.UserId));
-                        await client.SendAsync(httpRequestMessage);
+                        (await client.SendAsync(httpRequestMessage)).EnsureSuccessStatusCode();
                     }
                 }
             }
@@ -148,6 +172,7 @@ namespace MetroUniversalApp
                     getMsgRequest.Method = HttpMethod.Get;
                     getMsgRequest.RequestUri = new Uri(string.Format(GET_MESSAGE_URL, this.ChatroomId));
                     var responseMsg = await client.SendAsync(getMsgRequest);
+                    responseMsg.EnsureSuccessStatusCode();
                     var jsonOfMessage = await responseMsg.Content.ReadAsStringAsync();
                     var messages = JsonConvert.DeserializeObject<List<string>>(jsonOfMessage);
 
@@ -176,7 +201,14 @@ namespace MetroUniversalApp
         {
             if (this.IsConnectedToWebService)
             {
-                await this.GetDataAsync();
+                try
+                {
+                    await this.GetDataAsync();
+                }
+                catch (HttpRequestException)
+                {
+                    // The next tick polls again.
+                }
             }
         }
 

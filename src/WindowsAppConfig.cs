@@ -4,9 +4,7 @@ namespace MetroUniversalApp
 {
     public static class WindowsAppConfig
     {
-        /// <summary>
-        /// The user who chats: the account that the app runs under.
-        /// </summary>
+        // The account that the app runs under.
         public static string UserId { get; } = Environment.UserName;
     }
 }

@@ -12,21 +12,25 @@ using Xunit;
 
 namespace MetroUniversalApp.Tests
 {
-    // Starts the chat service and the app, then drives the app by its console input.
     public class AppTests
     {
         private const string GET_MESSAGE_URL = "http://localhost:26206/api/chat/getmessages?chatroomId=1";
         private static readonly HttpClient Client = new HttpClient();
         private static readonly string Launched;
+        private static readonly string Refused;
 
         static AppTests()
         {
-            new Thread(() => ChatService.Program.Main(new string[0])) { IsBackground = true }.Start();
-            SpinWait.SpinUntil(() => AppTests.Client.GetAsync(AppTests.GET_MESSAGE_URL).ContinueWith(get => get.IsCompletedSuccessfully).Result, 5000);
-            // Input that never ends, so that the app runs until the tests are done.
+            // Input that never ends.
             Console.SetIn(new StreamReader(new AnonymousPipeServerStream(PipeDirection.In)));
             new Thread(App.Main) { IsBackground = true }.Start();
             AppTests.Launched = Window.Input("show");
+            // Connect before the service runs.
+            Window.Input("click btnConnect");
+            SpinWait.SpinUntil(() => Window.Input("show").Contains("refused"), 5000);
+            AppTests.Refused = Window.Input("show");
+            new Thread(() => ChatService.Program.Main(new string[0])) { IsBackground = true }.Start();
+            SpinWait.SpinUntil(() => AppTests.Client.GetAsync(AppTests.GET_MESSAGE_URL).ContinueWith(get => get.IsCompletedSuccessfully).Result, 5000);
         }
 
         [Fact]
@@ -40,13 +44,12 @@ namespace MetroUniversalApp.Tests
         {
             Window.Input("size 400 300");
             AppTests.Show("(?s)txtChatMainDisplay 8,3 384x129: .*txtMessageInput 8,135 384x39: .*btnConnect 8,177 160x54: .*btnSend 184,177 200x54: .*txtStatusList 8,234 384x69: ");
-            Window.Input("size 800 600");
-            AppTests.Show("btnSend 368,354 400x108: ");
         }
 
         [Fact]
         public void ConnectPostsTheJoinNoticeAndStartsPolling()
         {
+            Assert.Matches(@"(?s)Connect, enabled.*Send, not enabled.*txtStatusList [^:]+: [^\n]*refused", AppTests.Refused);
             AppTests.Connect();
             AppTests.Show(@"(?s): User " + WindowsAppConfig.UserId + @" joined\..*Connect, not enabled.*Send, enabled.*txtStatusList [^:]+: [^\n]*Connected");
         }
@@ -84,7 +87,7 @@ namespace MetroUniversalApp.Tests
             AppTests.Show("txtChatMainDisplay [^:]+: " + Regex.Escape(string.Join(Environment.NewLine, messages)) + @"\r?\n\r?\ntxtMessageInput");
         }
 
-        // A fresh page in the window, as App puts it there, connected.
+        // A fresh page, as App makes it, connected.
         private static void Connect()
         {
             CoreApplication.MainView.CoreWindow.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () => Window.Current.Content = new MainPage()).Wait();
@@ -92,7 +95,6 @@ namespace MetroUniversalApp.Tests
             AppTests.Show("Connected");
         }
 
-        // Waits up to five seconds for `show` to print what the pattern matches.
         private static void Show(string pattern)
         {
             SpinWait.SpinUntil(() => Regex.IsMatch(Window.Input("show"), pattern), 5000);

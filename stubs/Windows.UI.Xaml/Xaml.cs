@@ -54,7 +54,7 @@ namespace Windows.UI.Core
         Normal
     }
 
-    // Runs queued work, and what the UI thread's awaits continue with, on the UI thread.
+    // Runs queued work and the UI thread's continuations on the UI thread.
     public sealed class CoreDispatcher : SynchronizationContext
     {
         private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
@@ -90,9 +90,8 @@ namespace Windows.UI.ViewManagement
             return new InputPane();
         }
 
-        public bool TryHide()
+        public void TryHide()
         {
-            return true;
         }
     }
 }
@@ -138,7 +137,6 @@ namespace Windows.UI.Xaml
         public EventHandler<object> LayoutUpdated;
         public KeyEventHandler KeyDown;
 
-        // A page's named elements, in the XAML's order.
         internal readonly List<FrameworkElement> Named = new List<FrameworkElement>();
     }
 
@@ -153,7 +151,7 @@ namespace Windows.UI.Xaml
         {
         }
 
-        // Runs one line of the console's input and answers what it prints.
+        // Runs one console line and answers what it prints.
         public static string Input(string line)
         {
             var output = new StringBuilder();
@@ -207,7 +205,6 @@ namespace Windows.UI.Xaml
         {
         }
 
-        // Launches the app and runs the UI loop on this thread until the console's input ends.
         public static void Start(Func<object, Application> callback)
         {
             var dispatcher = CoreApplication.MainView.CoreWindow.Dispatcher;
@@ -224,7 +221,6 @@ namespace Windows.UI.Xaml
             dispatcher.Run();
         }
 
-        // Builds the page from its XAML, hooking events to the page's methods of those names.
         public static void LoadComponent(object component, Uri resourceLocator)
         {
             var page = (FrameworkElement)component;
@@ -254,14 +250,17 @@ namespace Windows.UI.Xaml.Controls
     {
         public bool IsEnabled = true;
 
-        public bool Focus(FocusState value)
+        public void Focus(FocusState value)
         {
-            return true;
         }
     }
 
     public class Page : Control
     {
+        protected void InitializeComponent()
+        {
+            Application.LoadComponent(this, new Uri("ms-appx:///" + this.GetType().Name + ".xaml"));
+        }
     }
 
     public class Grid : FrameworkElement
