@@ -178,7 +178,7 @@ namespace MetroUniversalApp
 
                     // The timer callback runs off the UI thread, so the controls may only be
                     // touched through the main view's dispatcher.
-                    await Windows.ApplicationModel.Core.CoreApplication.MainView.CoreWindow.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
+                    await CoreApplication.MainView.CoreWindow.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                     {
                         // The whole list is rebuilt on each poll, so the display always mirrors
                         // the server's current list rather than appending to it.
